@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Zalnovan
+{
+    public class HorseTouch : MonoBehaviour
+    {
+        public int hoof = -1;
+    }
+}
