@@ -66,7 +66,7 @@ namespace Zalnovan
             sand = Mat("Jízdárenský písek", Catalog.Hex("#c6b38c"), "Grass");
             leaf = Mat("Zeleň", Catalog.Hex("#39472b")); stone = Mat("Kámen", Catalog.Hex("#818073"));
             metal = Mat("Kování", Catalog.Hex("#222b2b"), null, .45f);
-            Ground(); Lighting(); Arenas(); Stable(); Vegetation.Build(this); Scenery();
+            Ground(); Lighting(); Arenas(); Stable(); Trees(); Vegetation.Build(this); Scenery();
             courseRoot = new GameObject("Aktuální trať").transform; courseRoot.SetParent(transform);
         }
 
