@@ -58,7 +58,11 @@ namespace UnityEngine
             if (views.Count > 0 && !views.Peek().clip.Contains(mouse) || !ToScreen(r).Contains(mouse)) return false;
             return used = true;
         }
-        static void Record(string text, Rect r, bool button) => drawn.Add(new Drawn { text = text, rect = ToScreen(r), button = button });
+        static void Record(string text, Rect r, bool button)
+        {
+            Rect s = ToScreen(r);
+            if (views.Count == 0 || s.yMax > views.Peek().clip.y && s.y < views.Peek().clip.yMax) drawn.Add(new Drawn { text = text, rect = s, button = button });
+        }
         public static void Label(Rect r, string text, GUIStyle style) => Record(text, r, false);
         public static void DrawTexture(Rect r, Texture image) { }
         public static bool Button(Rect r, string text, GUIStyle style) { Record(text, r, true); return Hit(r); }
