@@ -74,7 +74,7 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Console.WriteLine(message);
-        public static void LogException(Exception e) => Console.WriteLine("Exception: " + e.GetType().Name + ": " + e.Message);
+        public static void LogException(Exception e) => Console.WriteLine(e.GetType().Name + ": " + e.Message);
     }
 
     public enum KeyCode { None = 0, Space = 32, Alpha1 = 49, Alpha2, Alpha3, Alpha4, A = 97, D = 100, R = 114, S = 115, W = 119, X = 120, Escape = 27, UpArrow = 273, DownArrow, RightArrow, LeftArrow, F11 = 292, F12, Mouse0 = 323, Mouse1 }
