@@ -199,7 +199,7 @@ namespace Zalnovan
             ScreenCapture.CaptureScreenshot(System.IO.Path.Combine(Application.dataPath, "..", "home.png"));
             var yard = world.transform.Find("Dvůr").GetComponent<Renderer>(); var grass = world.transform.Find("Louky").GetComponent<MeshCollider>();
             foreach (float x in new[] {-15f, -5f, 5f, 15f}) foreach (float z in new[] {-20f, -10f, 0f}) {
-                    if (!grass.Raycast(new Ray(new Vector3(x, 20, z), Vector3.down), out RaycastHit groundHit, 40) || !(yard.bounds.max.y - groundHit.point.y < 0.04f)) throw new Exception("Yard/grass surfaces overlap.");
+                    if (!grass.Raycast(new Ray(new Vector3(x, 20, z), Vector3.down), out RaycastHit groundHit, 40) || !(yard.bounds.max.y - groundHit.point.y > 0.04f)) throw new Exception("Yard/grass surfaces overlap.");
                 }
             Physics.SyncTransforms();
             foreach (int model in new[] { 1, 4 }) {
