@@ -9,7 +9,7 @@ namespace UnityEngine.Rendering
 {
     public enum IndexFormat { UInt16, UInt32 }
     public enum ShadowCastingMode { Off, On }
-    public enum AmbientMode { Skybox, Trilight }
+    public enum AmbientMode { Trilight = 1 }
 }
 
 namespace UnityEngine
@@ -121,11 +121,11 @@ namespace UnityEngine
         public int positionCount { get => points.Length; set => Array.Resize(ref points, value); }
         public void SetPosition(int index, Vector3 p) => points[index] = p;
     }
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight }
+    public enum TextAnchor { UpperLeft, UpperRight, MiddleLeft, MiddleCenter, MiddleRight }
     public class TextMesh : Component { public string text; public float characterSize; public int fontSize; public TextAnchor anchor; public Color color; }
 
-    public struct LOD { public float screenRelativeTransitionHeight; public Renderer[] renderers; public LOD(float height, Renderer[] renderers) { screenRelativeTransitionHeight = height; this.renderers = renderers; } }
-    public class LODGroup : Component { LOD[] lods; public void SetLODs(LOD[] value) => lods = value; public void RecalculateBounds() { } }
+    public struct LOD { public LOD(float screenRelativeTransitionHeight, Renderer[] renderers) { } }
+    public class LODGroup : Component { public void SetLODs(LOD[] lods) { } public void RecalculateBounds() { } }
 
     public class Shader : Object { public static Shader Find(string name) => new Shader { name = name }; }
     public class Material : Object
@@ -208,10 +208,10 @@ namespace UnityEngine
         }
     }
 
-    public enum LightType { Spot, Directional }
+    public enum LightType { Directional }
     public enum LightShadows { None, Hard, Soft }
     public class Light : Behaviour { public LightType type; public Color color; public float intensity, shadowStrength, shadowBias; public LightShadows shadows; }
-    public enum FogMode { Linear = 1, Exponential, ExponentialSquared }
+    public enum FogMode { ExponentialSquared = 3 }
     public static class RenderSettings
     {
         public static AmbientMode ambientMode;
@@ -222,8 +222,8 @@ namespace UnityEngine
         public static Material skybox;
         public static Light sun;
     }
-    public enum ShadowQuality { Disable, HardOnly, All }
-    public enum ShadowResolution { Low, Medium, High }
+    public enum ShadowQuality { Disable, All = 2 }
+    public enum ShadowResolution { Medium = 1 }
     public static class QualitySettings
     {
         public static int antiAliasing;
@@ -242,13 +242,13 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public bool loop, isPlaying;
+        public bool loop;
         public float volume = 1, pitch = 1, spatialBlend;
-        public void Play() => isPlaying = true;
+        public void Play() { }
         public void PlayOneShot(AudioClip oneShot, float volumeScale) { }
     }
 
-    public enum WrapMode { Default = 0, Loop = 2, ClampForever = 8 }
+    public enum WrapMode { Loop = 2, ClampForever = 8 }
     public enum AnimationCullingType { AlwaysAnimate }
     public class AnimationClip : Object { public bool legacy; public WrapMode wrapMode; }
     public class AnimationState { public WrapMode wrapMode; public bool enabled; public float speed = 1; }

@@ -19,8 +19,12 @@ namespace Zalnovan.Tests
         {
             var game = Lesson(0);
             Assert.Equal(6, game.world.gates.Count);
+            Assert.True(Play.Shows("Požadovaný chod: Krok"));
             Play.Ride(game, gates: 1);
             Assert.Equal(0, game.penalties);
+            Assert.True(Play.Shows("2 / 6   ·   Pracovní klus"));
+            var label = game.world.gates[1].root.transform.Find("2");
+            Assert.True(Vector3.Dot(label.forward, (label.position - Camera.main.transform.position).normalized) > .99f);
             Play.Press(KeyCode.Alpha1);
             Play.Until(() => game.gateIndex == 2, 40);
             Assert.Equal(6, game.penalties);
