@@ -14,7 +14,7 @@ while (!Engine.quitRequested && (line = Console.ReadLine()) != null)
     string[] words = line.Trim().Split(' ', 2);
     string arg = words.Length > 1 ? words[1] : "";
     float[] n = arg.Split(' ').Select(w => float.TryParse(w, NumberStyles.Float, CultureInfo.InvariantCulture, out float f) ? f : 0).ToArray();
-    KeyCode Key() => Enum.Parse<KeyCode>(arg, true);
+    KeyCode Key() => Enum.TryParse(arg, true, out KeyCode key) ? key : KeyCode.None;
     switch (words[0])
     {
         case "wait": for (int i = 0; i < Math.Round(n[0] * 60) && !Engine.quitRequested; i++) Engine.Frame(); break;
