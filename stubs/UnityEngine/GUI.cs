@@ -26,7 +26,7 @@ namespace UnityEngine
     {
         public static Event current { get; } = new Event();
         // The mouse in GUI coordinates: top left origin, through GUI.matrix and the open scroll views.
-        public Vector2 mousePosition => GUI.ToLocal(new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y));
+        public Vector2 mousePosition => GUI.ToLocal(GUI.Mouse);
     }
 
     public static class GUI
@@ -43,6 +43,8 @@ namespace UnityEngine
         internal static void BeginFrame() { drawn = new List<Drawn>(); click = Input.GetMouseButtonDown(0); used = false; }
         internal static void BeginPass() { matrix = Matrix4x4.identity; color = backgroundColor = Color.white; enabled = true; views.Clear(); }
         internal static void Clear() { focus = null; drawn = new List<Drawn>(); }
+        // The mouse on the screen, top left origin.
+        internal static Vector2 Mouse => new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y);
         static Vector2 Offset => views.Count > 0 ? views.Peek().offset : new Vector2(0, 0);
         static Rect ToScreen(Rect r)
         {
@@ -54,8 +56,7 @@ namespace UnityEngine
         static bool Hit(Rect r)
         {
             if (!click || used || !enabled) return false;
-            Vector2 mouse = new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y);
-            if (views.Count > 0 && !views.Peek().clip.Contains(mouse) || !ToScreen(r).Contains(mouse)) return false;
+            if (views.Count > 0 && !views.Peek().clip.Contains(Mouse) || !ToScreen(r).Contains(Mouse)) return false;
             return used = true;
         }
         static void Record(string text, Rect r, bool button)
@@ -86,8 +87,8 @@ namespace UnityEngine
         // The wheel scrolls the view under the mouse.
         public static Vector2 BeginScrollView(Rect position, Vector2 scroll, Rect view)
         {
-            Rect clip = ToScreen(position); Vector2 mouse = new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y);
-            if (Input.mouseScrollDelta.y != 0 && clip.Contains(mouse)) scroll.y = Mathf.Clamp(scroll.y - Input.mouseScrollDelta.y * 20, 0, Mathf.Max(0, view.height - position.height));
+            Rect clip = ToScreen(position);
+            if (Input.mouseScrollDelta.y != 0 && clip.Contains(Mouse)) scroll.y = Mathf.Clamp(scroll.y - Input.mouseScrollDelta.y * 20, 0, Mathf.Max(0, view.height - position.height));
             views.Push((clip, Offset + new Vector2(position.x - scroll.x, position.y - scroll.y)));
             return scroll;
         }

@@ -20,7 +20,7 @@ namespace UnityEngine
             if (!LocalRaycast(o, d, out float t, out Vector3 n)) return false;
             Vector3 point = m.MultiplyPoint3x4(o + d * t); float distance = Vector3.Distance(ray.origin, point);
             if (distance > maxDistance) return false;
-            hit = new RaycastHit { point = point, normal = inv.MultiplyVector(n).magnitude > 0 ? Transpose(inv, n).normalized : n, distance = distance, collider = this };
+            hit = new RaycastHit { point = point, normal = Transpose(inv, n).normalized, distance = distance, collider = this };
             return true;
         }
         static Vector3 Transpose(Matrix4x4 inv, Vector3 n) { Vector3 x = inv.MultiplyVector(Vector3.right), y = inv.MultiplyVector(Vector3.up), z = inv.MultiplyVector(Vector3.forward); return new Vector3(Vector3.Dot(x, n), Vector3.Dot(y, n), Vector3.Dot(z, n)); }
@@ -113,9 +113,10 @@ namespace UnityEngine
             hit = default; bool any = false; direction = direction.normalized;
             foreach (var c in colliders.ToArray())
             {
-                if (!c.Live || (layerMask & (1 << c.gameObject.layer)) == 0 || c.Distance(point1, point2, out _, out _, maxDistance + radius) > maxDistance + radius) continue;
+                if (!c.Live || (layerMask & (1 << c.gameObject.layer)) == 0) continue;
+                float start = c.Distance(point1, point2, out _, out _, maxDistance + radius) - radius;
+                if (start <= 0 || start > maxDistance) continue;
                 float Gap(float s) => c.Distance(point1 + direction * s, point2 + direction * s, out _, out _) - radius;
-                if (Gap(0) <= 0) continue;
                 float closest = Minimize(Gap, 0, maxDistance); if (Gap(closest) > 0) continue;
                 float lo = 0, hi = closest; for (int i = 0; i < 40; i++) { float mid = (lo + hi) / 2; if (Gap(mid) > 0) lo = mid; else hi = mid; }
                 if (any && lo >= hit.distance) continue;
