@@ -18,6 +18,7 @@ namespace UnityEngine
         // Runs the [RuntimeInitializeOnLoadMethod] methods, before-scene ones first.
         public static void Boot(Assembly game)
         {
+            Directory.CreateDirectory(Application.persistentDataPath);
             var methods = game.GetTypes().SelectMany(t => t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
                 .Select(m => (m, a: m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>())).Where(x => x.a != null).OrderBy(x => x.a.loadType == RuntimeInitializeLoadType.BeforeSceneLoad ? 0 : 1);
             foreach (var (m, _) in methods) m.Invoke(null, null);
@@ -109,7 +110,7 @@ namespace UnityEngine
         static Dictionary<string, string> Data => data ??= File.Exists(FilePath) ? JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(FilePath)) : new Dictionary<string, string>();
         public static string GetString(string key, string defaultValue = "") => Data.TryGetValue(key, out var v) ? v : defaultValue;
         public static void SetString(string key, string value) => Data[key] = value;
-        public static void Save() { if (data == null) return; Directory.CreateDirectory(Application.persistentDataPath); File.WriteAllText(FilePath, JsonConvert.SerializeObject(data)); }
+        public static void Save() { if (data == null) return; File.WriteAllText(FilePath, JsonConvert.SerializeObject(data)); }
     }
 
     // Unity's rules: public and [SerializeField] fields, no properties, no [NonSerialized].

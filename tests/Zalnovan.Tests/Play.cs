@@ -12,7 +12,7 @@ namespace Zalnovan.Tests
     {
         public static HorseGame Start(string home = null)
         {
-            Engine.Reset(); Application.persistentDataPath = home ?? Directory.CreateTempSubdirectory("zalnovan").FullName;
+            Engine.Reset(); Application.persistentDataPath = home ?? Path.Combine(Path.GetTempPath(), "zalnovan-" + Guid.NewGuid());
             Engine.Boot(typeof(HorseGame).Assembly); Engine.Frame();
             return HorseGame.Instance;
         }
