@@ -40,6 +40,10 @@ namespace Zalnovan.Tests
                 Play.Release(KeyCode.Mouse1); Play.Wait(3);
             }
             Assert.Equal(100, game.profile.hooves);
+            // A ride wears the hooves down: the next visit starts each hoof anew, not from the last one's progress.
+            game.profile.hooves = 40; Play.Press(KeyCode.Escape); Play.Click("Stáj"); Play.Wait(2);
+            var first = Play.Drawn("1").rect; Input.MoveMouse(first.center.x, first.center.y); Play.Hold(KeyCode.Mouse0); Play.Wait(0.5f); Play.Release(KeyCode.Mouse0);
+            Assert.InRange(game.careProgress, 0.01f, 0.2f); Assert.DoesNotContain(true, game.hoovesDone); Assert.Equal(40, game.profile.hooves);
         }
 
         [Fact]

@@ -26,6 +26,7 @@ public class HorseActor : MonoBehaviour
     Material leather;
     Material padMat;
     Material maneMat;
+    Material gameReady;
     Material skinMat, jacketMat, trouserMat, bootMat, helmetMat;
     AudioSource hoofAudio;
     AudioClip hoofClip;
@@ -160,10 +161,13 @@ public class HorseActor : MonoBehaviour
                 else if (n.Contains("Mane") || n == "Hříva") materials[i] = maneMat;
                 else if (modelIndex == 4)
                 {
-                    Material gameReady = Material("Warhorse PBR", Color.white, .28f);
-                    gameReady.mainTexture = Resources.Load<Texture2D>("Art/Warhorse_BaseColor");
-                    gameReady.SetTexture("_BumpMap", Resources.Load<Texture2D>("Art/Warhorse_Normal"));
-                    gameReady.EnableKeyword("_NORMALMAP");
+                    if (!gameReady)
+                    {
+                        gameReady = Material("Warhorse PBR", Color.white, .28f);
+                        gameReady.mainTexture = Resources.Load<Texture2D>("Art/Warhorse_BaseColor");
+                        gameReady.SetTexture("_BumpMap", Resources.Load<Texture2D>("Art/Warhorse_Normal"));
+                        gameReady.EnableKeyword("_NORMALMAP");
+                    }
                     materials[i] = gameReady;
                 }
             }
