@@ -78,7 +78,7 @@ namespace Zalnovan
             var target = Quaternion.LookRotation(look - cameraRig.transform.position); cameraRig.transform.rotation = Quaternion.Slerp(cameraRig.transform.rotation, target, 1 - Mathf.Exp(-Time.unscaledDeltaTime * 6));
         }
 
-        public void Navigate(Page next) { if (Riding && next != Page.Results) { competition = false; horse.controls = false; } paused = false; Time.timeScale = 1; if (next == Page.Stable && page != next) { Array.Clear(hoofCare, 0, 4); Array.Clear(hoovesDone, 0, 4); } page = next; orbit = 0; if (next != Page.Riding && next != Page.Results) { horse.Teleport(new Vector3(2, 0, -5), 22); horse.SetMounted(next == Page.Rider); } profile.Save(); }
+        public void Navigate(Page next) { if (Riding && next != Page.Results) { competition = false; horse.controls = false; } paused = false; Time.timeScale = 1; if (next == Page.Stable && page != next) { Array.Clear(hoofCare, 0, hoofCare.Length); Array.Clear(hoovesDone, 0, hoovesDone.Length); } page = next; orbit = 0; if (next != Page.Riding && next != Page.Results) { horse.Teleport(new Vector3(2, 0, -5), 22); horse.SetMounted(next == Page.Rider); } profile.Save(); }
 
         public void StartLesson(int d, int tier = 0, bool isEvent = false) {
             if (!isEvent) competition = false;
