@@ -175,5 +175,3 @@ namespace UnityEngine
         public RuntimeInitializeOnLoadMethodAttribute(RuntimeInitializeLoadType loadType = RuntimeInitializeLoadType.AfterSceneLoad) { this.loadType = loadType; }
     }
 }
-
-namespace UnityEngine.SceneManagement { public static class SceneManager { } }

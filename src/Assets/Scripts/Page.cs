@@ -1,6 +1,3 @@
-using UnityEngine;
-using UnityEngine.SceneManagement;
-
 namespace Zalnovan {
 public enum Page { Home, Horse, Rider, Stable, Training, Events, Riding, Results, Settings, Models }
 }
