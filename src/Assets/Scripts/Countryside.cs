@@ -283,10 +283,10 @@ namespace Zalnovan
                 Beam("Kmen", new Vector3(-g.width * .5f, g.height - .13f, 0), new Vector3(g.width * .5f, g.height - .13f, 0), .22f, wood, root);
                 if (index == 2 || index == 4 || index == 5) Shape("Výplň", PrimitiveType.Cube, new Vector3(0, g.height * .42f, 0), new Vector3(g.width, g.height * .82f, .6f), index == 2 ? leaf : wood, root);
             }
-            else for (int i = 0; i < 3; i++) { float h = g.height - i * .23f; if (h < .15f) break; for (int r = 0; r < 8; r++) { float x0 = -g.width * .5f + r * g.width / 8, x1 = x0 + g.width / 8; Beam("Barevná bariéra", new Vector3(x0, h, 0), new Vector3(x1, h, 0), .055f, (r + i) % 2 == 0 ? cream : CatalogPad(index), root); } }
+            else for (int i = 0; i < 3; i++) { float h = g.height - i * .23f; if (h < .15f) break; for (int r = 0; r < 8; r++) { float x0 = -g.width * .5f + r * g.width / 8, x1 = x0 + g.width / 8; Beam("Barevná bariéra", new Vector3(x0, h, 0), new Vector3(x1, h, 0), .055f, (r + i) % 2 == 0 ? cream : BarrierMaterial(index), root); } }
         }
 
-        Material CatalogPad(int i) { return Mat("Bariéra" + i, i % 2 == 0 ? Catalog.Hex("#31566a") : Catalog.Hex("#735143")); }
+        Material BarrierMaterial(int i) { return Mat("Bariéra" + i, i % 2 == 0 ? Catalog.Hex("#31566a") : Catalog.Hex("#735143")); }
 
         public void Highlight(int index)
         {

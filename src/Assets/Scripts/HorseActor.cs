@@ -26,7 +26,7 @@ public class HorseActor : MonoBehaviour
     Material leather;
     Material padMat;
     Material maneMat;
-    Material gameReady;
+    Material warhorseMat;
     Material skinMat, jacketMat, trouserMat, bootMat, helmetMat;
     AudioSource hoofAudio;
     AudioClip hoofClip;
@@ -161,14 +161,14 @@ public class HorseActor : MonoBehaviour
                 else if (n.Contains("Mane") || n == "Hříva") materials[i] = maneMat;
                 else if (modelIndex == 4)
                 {
-                    if (!gameReady)
+                    if (!warhorseMat)
                     {
-                        gameReady = Material("Warhorse PBR", Color.white, .28f);
-                        gameReady.mainTexture = Resources.Load<Texture2D>("Art/Warhorse_BaseColor");
-                        gameReady.SetTexture("_BumpMap", Resources.Load<Texture2D>("Art/Warhorse_Normal"));
-                        gameReady.EnableKeyword("_NORMALMAP");
+                        warhorseMat = Material("Warhorse PBR", Color.white, .28f);
+                        warhorseMat.mainTexture = Resources.Load<Texture2D>("Art/Warhorse_BaseColor");
+                        warhorseMat.SetTexture("_BumpMap", Resources.Load<Texture2D>("Art/Warhorse_Normal"));
+                        warhorseMat.EnableKeyword("_NORMALMAP");
                     }
-                    materials[i] = gameReady;
+                    materials[i] = warhorseMat;
                 }
             }
             r.sharedMaterials = materials;
@@ -291,7 +291,7 @@ public class HorseActor : MonoBehaviour
             Strap("Předloktí", new Vector3(s * .27f, 1.98f, 0), new Vector3(s * .19f, 1.88f, .38f), .055f, jacketMat, R);
             Part("Ruka", PrimitiveType.Sphere, new Vector3(s * .19f, 1.88f, .38f), new Vector3(.085f, .08f, .12f), bootRider, R);
             Strap("Stehno", new Vector3(s * .18f, 1.7f, -.18f), new Vector3(s * .45f, 1.36f, .18f), .12f, trouserMat, R);
-            Strap("Holeň", new Vector3(s * .45f, 1.36f, .18f), new Vector3(s * .44f, .91f, -0f), .085f, bootRider, R);
+            Strap("Holeň", new Vector3(s * .45f, 1.36f, .18f), new Vector3(s * .44f, .91f, 0), .085f, bootRider, R);
             Part("Bota", PrimitiveType.Sphere, new Vector3(s * .44f, .9f, .06f), new Vector3(.13f, .13f, .29f), bootRider, R);
         }
     }
@@ -418,7 +418,7 @@ public class HorseActor : MonoBehaviour
             Vector3 bottom = position + Vector3.up * (jumpHeight + .44f);
             Vector3 top = position + Vector3.up * (jumpHeight + 1.48f);
             RaycastHit hit;
-            if (!Physics.CapsuleCast(bottom, top, .42f, direction, out hit, distance + .025f, 256, QueryTriggerInteraction.Ignore))
+            if (!Physics.CapsuleCast(bottom, top, .42f, direction, out hit, distance + .025f, 1 << Countryside.SolidLayer, QueryTriggerInteraction.Ignore))
             {
                 position += motion; break;
             }
