@@ -72,7 +72,7 @@ namespace Zalnovan
             Vector3 offset;
             if (Riding) { zoom = Mathf.Clamp(zoom - Input.mouseScrollDelta.y * 0.08f, 0.65f, 1.5f); offset = Quaternion.Euler(0, horse.yaw + orbit, 0) * new Vector3(0, 2.2f, -6.4f) * zoom; }
             else { float angle = page == Page.Rider ? 35 : page == Page.Stable ? 68 : 50; offset = Quaternion.Euler(0, angle + orbit, 0) * new Vector3(4.1f, 1.3f, 4.5f); look -= cameraRig.transform.right * (page == Page.Home ? 1.1f : 0.8f); }
-            Vector3 desired = horse.transform.position + Vector3.up * (Riding ? 1f : 1f) + offset;
+            Vector3 desired = horse.transform.position + Vector3.up + offset;
             desired.y = Mathf.Max(desired.y, Countryside.Height(desired.x, desired.z) + 1.3f);
             cameraRig.transform.position = Vector3.SmoothDamp(cameraRig.transform.position, desired, ref cameraVelocity, Riding ? 0.18f : 0.45f, Mathf.Infinity, Time.unscaledDeltaTime);
             var target = Quaternion.LookRotation(look - cameraRig.transform.position); cameraRig.transform.rotation = Quaternion.Slerp(cameraRig.transform.rotation, target, 1 - Mathf.Exp(-Time.unscaledDeltaTime * 6));
@@ -199,7 +199,7 @@ namespace Zalnovan
             ScreenCapture.CaptureScreenshot(System.IO.Path.Combine(Application.dataPath, "..", "home.png"));
             var yard = world.transform.Find("Dvůr").GetComponent<Renderer>(); var grass = world.transform.Find("Louky").GetComponent<MeshCollider>();
             foreach (float x in new[] {-15f, -5f, 5f, 15f}) foreach (float z in new[] {-20f, -10f, 0f}) {
-                    if (!grass.Raycast(new Ray(new Vector3(x, 20, z), Vector3.down), out RaycastHit groundHit, 40) || !(yard.bounds.max.y - groundHit.point.y > 0.04f)) throw new Exception("Yard/grass surfaces overlap.");
+                    if (!grass.Raycast(new Ray(new Vector3(x, 20, z), Vector3.down), out RaycastHit groundHit, 40) || yard.bounds.max.y - groundHit.point.y <= 0.04f) throw new Exception("Yard/grass surfaces overlap.");
                 }
             Physics.SyncTransforms();
             foreach (int model in new[] { 1, 4 }) {
@@ -232,7 +232,7 @@ namespace Zalnovan
             if (gateIndex != 1 || penalties != 0) throw new Exception("Physical riding/jump gate crossing failed: " + gateIndex + " / " + penalties);
             for (int d = 0; d < 3; d++) { StartLesson(d, 0); for (int i = 0; i < world.gates.Count; i++) CompleteGate(0); }
             if (!profile.CanEnter(0)) throw new Exception("First event should unlock after all lessons");
-            StartEvent(0); for (int d = 0; d < 3; d++) { for (int i = world.gates.Count; i - 1 >= 0; i--) CompleteGate(0); if (d < 2) NextPhase(); }
+            StartEvent(0); for (int d = 0; d < 3; d++) { for (int i = world.gates.Count; i > 0; i--) CompleteGate(0); if (d < 2) NextPhase(); }
             if (profile.wins != 1 || profile.UnlockedEquipment != 2) throw new Exception("Competition reward was not granted exactly once");
             Navigate(Page.Models); yield return new WaitForSeconds(0.4f); ScreenCapture.CaptureScreenshot(System.IO.Path.Combine(Application.dataPath, "..", "models.png"));
             if (horse.HasModel(4)) { horse.SelectModel(4); horse.SetMounted(true); yield return new WaitForSeconds(0.5f); CaptureWorld("warhorse"); }

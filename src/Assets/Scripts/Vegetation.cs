@@ -100,7 +100,7 @@ public static class Vegetation
         List<GameObject> pond=new List<GameObject>();
         for(int i=0;i<90;i++)
         {
-            float angle=Random.Range(0,6.2831855f);Vector3 at=Countryside.At(18+Mathf.Sin(angle)*Random.Range(12,15),108+Mathf.Cos(angle)*Random.Range(9,11));float height=Random.Range(.9f,1.7f);
+            float angle=Random.Range(0,Mathf.PI*2);Vector3 at=Countryside.At(18+Mathf.Sin(angle)*Random.Range(12,15),108+Mathf.Cos(angle)*Random.Range(9,11));float height=Random.Range(.9f,1.7f);
             pond.Add(Countryside.Beam("Stéblo",at,at+Vector3.up*height,.018f,reedStem,null));
             pond.Add(Countryside.Shape("Květ orobince",PrimitiveType.Capsule,at+Vector3.up*(height-.14f),new Vector3(.055f,.15f,.055f),cattail,null,false));
         }
